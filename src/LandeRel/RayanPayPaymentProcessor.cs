@@ -306,7 +306,7 @@ namespace Nop.Plugin.Payments.LandeRel
                 return;
             }
 
-            var clientt = new RestClient("https://pms.rayanpay.com/api/v1/auth/token/generate");
+            var clientt = new RestClient(_RayanPayPaymentSettings.ApiUrl + "/api/v1/auth/token/generate");
             clientt.Timeout = -1;
             var request = new RestRequest(Method.POST);
             request.AddHeader("Content-Type", "application/json");
@@ -346,7 +346,7 @@ namespace Nop.Plugin.Payments.LandeRel
             // The callback identifies the order only through the OrderId query value.
             string address = schema + "/Plugins/PaymentRayanPay/CallBack?OrderId=" + id;
 
-            var client1 = new RestClient("https://pms.rayanpay.com/api/v1/ipg/payment/start");
+            var client1 = new RestClient(_RayanPayPaymentSettings.ApiUrl + "/api/v1/ipg/payment/start");
             clientt.Timeout = -1;
             var request1 = new RestRequest(Method.POST);
             request1.AddHeader("Authorization", "Bearer "+ qwer);
@@ -525,7 +525,8 @@ namespace Nop.Plugin.Payments.LandeRel
                 SystemCode = "",
                 ActivationCode = "",
                 Https = false,
-                Toman = true
+                Toman = true,
+                ApiUrl = "https://pms.rayanpay.com"
             });
 
             //locales
@@ -568,6 +569,7 @@ namespace Nop.Plugin.Payments.LandeRel
             this.AddOrUpdatePluginLocaleResource("Plugins.Payments.RayanPay.Fields.AdditionalFeePercentage.Hint", "تعیین اینکه آیا  درصد هزینه های اضافی به کل سفارش اعمال شود. اگر فعال نشود ، یک مقدار ثابت استفاده می شود");
             this.AddOrUpdatePluginLocaleResource("Plugins.Payments.RayanPay.Fields.ReturnFromRayanPayWithoutPaymentRedirectsToOrderDetailsPage", "بازگشت به صفحه جزئیات سفارش");
             this.AddOrUpdatePluginLocaleResource("Plugins.Payments.RayanPay.Fields.ReturnFromRayanPayWithoutPaymentRedirectsToOrderDetailsPage.Hint", "Enable if a customer should be redirected to the order details page when he clicks \"return to store\" link on RayanPay site WITHOUT completing a payment");
+            this.AddOrUpdatePluginLocaleResource("Plugins.Payments.RayanPay.RoundingWarning", "Prices are not rounded during calculation, so the totals sent to RayanPay may differ from the order total. Turn on price rounding in the shopping cart settings.");
 
             // The settings and locale resources are written before base.Install runs.
             base.Install();
@@ -602,6 +604,7 @@ namespace Nop.Plugin.Payments.LandeRel
             this.DeletePluginLocaleResource("Plugins.Payments.RayanPay.Fields.AdditionalFeePercentage.Hint");
             this.DeletePluginLocaleResource("Plugins.Payments.RayanPay.Fields.ReturnFromRayanPayWithoutPaymentRedirectsToOrderDetailsPage");
             this.DeletePluginLocaleResource("Plugins.Payments.RayanPay.Fields.ReturnFromRayanPayWithoutPaymentRedirectsToOrderDetailsPage.Hint");
+            this.DeletePluginLocaleResource("Plugins.Payments.RayanPay.RoundingWarning");
             base.Uninstall();
         }
 

@@ -62,5 +62,10 @@ namespace Nop.Plugin.Payments.LandeRel
         /// Gets or sets a value indicating whether bypass order details page (without paying)
         /// </summary>
         public bool ReturnFromRayanPayWithoutPaymentRedirectsToOrderDetailsPage { get; set; }
+
+        /// <summary>
+        /// Gets or sets the RayanPay gateway address (scheme and host)
+        /// </summary>
+        public string ApiUrl { get; set; }
     }
 }

@@ -261,7 +261,7 @@ namespace Nop.Plugin.Payments.LandeRel.Controllers
 
 
 
-            var client = new RestClient("https://pms.rayanpay.com/api/v1/ipg/payment/response/parse");
+            var client = new RestClient(_RayanPayPaymentSettings.ApiUrl + "/api/v1/ipg/payment/response/parse");
             client.Timeout = -1;
             var request = new RestRequest(Method.POST);
             request.AddHeader("Authorization", "Bearer " + Token);
