@@ -6,7 +6,6 @@ using System.Linq;
 using Microsoft.AspNetCore.Http;
 using Microsoft.AspNetCore.Mvc;
 using Microsoft.AspNetCore.Routing;
-using Microsoft.Extensions.DependencyInjection;
 using Nop.Core;
 using Nop.Core.Infrastructure;
 using Nop.Services.Common;
@@ -41,10 +40,10 @@ namespace Nop.Web.Framework.Controllers
             var stores = storeService.GetAllStores();
             if (stores.Count < 2)
                 return 0;
-            var chosen = controller.HttpContext.RequestServices.GetRequiredService<IGenericAttributeService>()
+            var chosen = EngineContext.Resolve<IGenericAttributeService>()
                 .GetAttributesForEntity(workContext.CurrentCustomer.Id, "Customer")
                 .FirstOrDefault(a => a.Key == StoreScopeAttribute);
-            return chosen != null && stores.Any(s => s.Id.ToString() == chosen.Value) ? int.Parse(chosen.Value) : 0;
+            return int.TryParse(chosen?.Value, out var storeId) && stores.Any(s => s.Id == storeId) ? storeId : 0;
         }
     }
 }
