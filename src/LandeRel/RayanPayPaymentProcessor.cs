@@ -314,6 +314,11 @@ namespace Nop.Plugin.Payments.LandeRel
             // userName and password. Renaming them changes what the token endpoint receives.
             request.AddParameter("application/json", JsonConvert.SerializeObject(new { clientId = client, userName = UserName, password = UserPassword }), ParameterType.RequestBody);
             IRestResponse response = clientt.Execute(request);
+            if (!response.IsSuccessful)
+            {
+                _httpContextAccessor.HttpContext.Response.Redirect(_webHelper.GetStoreLocation(false) + "Plugins/PaymentRayanPay/Error?resCode=-1&" + "Id=" + id);
+                return;
+            }
 
             // The token response body is read as a single JSON string value. The same value is
             // stored and then sent as the bearer token for the payment start call.
@@ -347,7 +352,7 @@ namespace Nop.Plugin.Payments.LandeRel
             string address = schema + "/Plugins/PaymentRayanPay/CallBack?OrderId=" + id;
 
             var client1 = new RestClient(_RayanPayPaymentSettings.ApiUrl + "/api/v1/ipg/payment/start");
-            clientt.Timeout = -1;
+            client1.Timeout = -1;
             var request1 = new RestRequest(Method.POST);
             request1.AddHeader("Authorization", "Bearer "+ qwer);
             request1.AddHeader("Content-Type", "application/json");
@@ -357,6 +362,11 @@ namespace Nop.Plugin.Payments.LandeRel
             // callbackUrl is placed inside quotes exactly as built.
             request1.AddParameter("application/json", "{\r\n  \"referenceId\": "+ postProcessPaymentRequest.Order.Id.ToString() + ",\r\n  \"amount\": " + longtotal.ToString("0") + ",\r\n  \"gatewayId\": 100,\r\n  \"gateSwitchingAllowed\": false,\r\n  \"callbackUrl\": \"" + address + "\"\r\n}", ParameterType.RequestBody);
             IRestResponse response1 = client1.Execute(request1);
+            if (!response1.IsSuccessful)
+            {
+                _httpContextAccessor.HttpContext.Response.Redirect(_webHelper.GetStoreLocation(false) + "Plugins/PaymentRayanPay/Error?resCode=-1&" + "Id=" + id);
+                return;
+            }
 
             // Only paymentId and bankRedirectHtml are used from the start response. Both are saved
             // before the shopper is redirected.

@@ -11,6 +11,7 @@ using System.Threading.Tasks;
 using Microsoft.AspNetCore.Builder;
 using Microsoft.AspNetCore.Hosting;
 using Microsoft.AspNetCore.Http;
+using Microsoft.AspNetCore.WebUtilities;
 using Microsoft.Extensions.Hosting;
 using Microsoft.Extensions.Logging;
 
@@ -22,7 +23,8 @@ namespace RayanPay.Gateway
 
         public record PaymentStart(long ReferenceId, long Amount, string CallbackUrl);
 
-        public record ResponseParse(long ReferenceId);
+        /// <param name="Content">the bank's answer as the shop received it: the form fields, key=value joined by &amp;</param>
+        public record ResponseParse(string Content);
 
         public class Payment
         {
@@ -73,7 +75,10 @@ namespace RayanPay.Gateway
             {
                 if (!Authorized(request))
                     return Results.Unauthorized();
-                return _payments.TryGetValue(parse.ReferenceId, out var payment) && payment.Paid
+                // the bank's answer names the payment; the answer is that payment's, whichever order it was for
+                var paymentId = QueryHelpers.ParseQuery(parse.Content ?? "")["paymentId"].ToString();
+                var payment = _payments.Values.FirstOrDefault(p => p.PaymentId.ToString() == paymentId);
+                return payment is { Paid: true }
                     ? Results.Json(new { paymentId = payment.PaymentId, referenceId = payment.ReferenceId })
                     : Results.BadRequest(new { message = "The payment is not paid." });
             });

@@ -246,7 +246,7 @@ namespace Nop.Plugin.Payments.LandeRel.Controllers
 
             }
 
-            if (Request.Form != null && Request.Form.Count > 0)
+            if (Request.HasFormContentType && Request.Form.Count > 0)
             {
                 requestFormItems.AddRange(Request.Form.Where(x => requestFormItems.All(r => r != x.Key))
                     .Select(x => $"{x.Key}={x.Value}"));
@@ -271,7 +271,8 @@ namespace Nop.Plugin.Payments.LandeRel.Controllers
 
           
 
-            if (response.StatusCode == System.Net.HttpStatusCode.OK)
+            if (response.StatusCode == System.Net.HttpStatusCode.OK
+                && JsonConvert.DeserializeObject<FulFillModel>(response.Content)?.ReferenceId == OrderId)
             {
                
                 var order = _orderService.GetOrderById(OrderId);
