@@ -138,8 +138,8 @@ namespace Nop.Plugin.Payments.LandeRel
 
         /// <summary>
         /// Builds a cart-style request in which every line gets item_name_N, amount_N and
-        /// quantity_N, with N counting up from 1. cartTotal holds the next free N, not a money
-        /// total. Two totals are kept side by side. itemExcludingTax sums the unrounded amounts,
+        /// quantity_N, with N counting up from 1. itemNumber holds the next free N.
+        /// Two totals are kept side by side. itemExcludingTax sums the unrounded amounts,
         /// and roundedItemsTotal sums exactly what is written into the parameters.
         /// </summary>
         private void AddItemsParameters(IDictionary<string, string> parameters, PostProcessPaymentRequest postProcessPaymentRequest)
@@ -151,7 +151,7 @@ namespace Nop.Plugin.Payments.LandeRel
 
             var itemExcludingTax = decimal.Zero;
             var roundedItemsTotal = decimal.Zero;
-            var cartTotal = 1;
+            var itemNumber = 1;
 
             foreach (var item in postProcessPaymentRequest.Order.OrderItems)
             {
@@ -159,15 +159,15 @@ namespace Nop.Plugin.Payments.LandeRel
                 // A unit price of 3.333 with quantity 3 is sent as 3.33 and adds 9.99 to
                 // roundedItemsTotal. The unrounded line price goes into itemExcludingTax.
                 var roundedItemPrice = Math.Round(item.UnitPriceExclTax, 2);
-                parameters.Add($"item_name_{cartTotal}", item.Product.Name);
-                parameters.Add($"amount_{cartTotal}", roundedItemPrice.ToString("0.00", CultureInfo.InvariantCulture));
+                parameters.Add($"item_name_{itemNumber}", item.Product.Name);
+                parameters.Add($"amount_{itemNumber}", roundedItemPrice.ToString("0.00", CultureInfo.InvariantCulture));
 
-                parameters.Add($"quantity_{cartTotal}", item.Quantity.ToString());
+                parameters.Add($"quantity_{itemNumber}", item.Quantity.ToString());
 
                 itemExcludingTax += item.PriceExclTax;
                 roundedItemsTotal += roundedItemPrice * item.Quantity;
 
-                cartTotal++;
+                itemNumber++;
             }
 
             var checkoutAttributeValues = _checkoutAttributeParser.ParseCheckoutAttributeValues(postProcessPaymentRequest.Order.CheckoutAttributesXml);
@@ -179,14 +179,14 @@ namespace Nop.Plugin.Payments.LandeRel
                 // amount in either total, and N does not advance.
                 if (val.CheckoutAttribute != null)
                 {
-                    parameters.Add($"item_name_{cartTotal}", val.CheckoutAttribute.Name);
-                    parameters.Add($"amount_{cartTotal}", roundedPriceAdjustment.ToString("0.00", CultureInfo.InvariantCulture));
+                    parameters.Add($"item_name_{itemNumber}", val.CheckoutAttribute.Name);
+                    parameters.Add($"amount_{itemNumber}", roundedPriceAdjustment.ToString("0.00", CultureInfo.InvariantCulture));
 
-                    parameters.Add($"quantity_{cartTotal}", "1");
+                    parameters.Add($"quantity_{itemNumber}", "1");
 
                     itemExcludingTax += priceAdjustmentBase;
                     roundedItemsTotal += roundedPriceAdjustment;
-                    cartTotal++;
+                    itemNumber++;
                 }
             }
 
@@ -197,41 +197,41 @@ namespace Nop.Plugin.Payments.LandeRel
             // both totals.
             if (roundedShippingExclTax > decimal.Zero)
             {
-                parameters.Add($"item_name_{cartTotal}", "Shipping fee");
-                parameters.Add($"amount_{cartTotal}", roundedShippingExclTax.ToString("0.00", CultureInfo.InvariantCulture));
+                parameters.Add($"item_name_{itemNumber}", "Shipping fee");
+                parameters.Add($"amount_{itemNumber}", roundedShippingExclTax.ToString("0.00", CultureInfo.InvariantCulture));
 
-                parameters.Add($"quantity_{cartTotal}", "1");
+                parameters.Add($"quantity_{itemNumber}", "1");
 
                 itemExcludingTax += postProcessPaymentRequest.Order.OrderShippingExclTax;
                 roundedItemsTotal += roundedShippingExclTax;
-                cartTotal++;
+                itemNumber++;
             }
 
             //payment method additional fee without tax
             var roundedPaymentMethodPriceExclTax = Math.Round(postProcessPaymentRequest.Order.PaymentMethodAdditionalFeeExclTax, 2);
             if (roundedPaymentMethodPriceExclTax > decimal.Zero)
             {
-                parameters.Add($"item_name_{cartTotal}", "Payment method fee");
-                parameters.Add($"amount_{cartTotal}", roundedPaymentMethodPriceExclTax.ToString("0.00", CultureInfo.InvariantCulture));
+                parameters.Add($"item_name_{itemNumber}", "Payment method fee");
+                parameters.Add($"amount_{itemNumber}", roundedPaymentMethodPriceExclTax.ToString("0.00", CultureInfo.InvariantCulture));
 
-                parameters.Add($"quantity_{cartTotal}", "1");
+                parameters.Add($"quantity_{itemNumber}", "1");
 
                 itemExcludingTax += postProcessPaymentRequest.Order.PaymentMethodAdditionalFeeExclTax;
                 roundedItemsTotal += roundedPaymentMethodPriceExclTax;
-                cartTotal++;
+                itemNumber++;
             }
 
             //tax
             var roundedTax = Math.Round(postProcessPaymentRequest.Order.OrderTax, 2);
             if (roundedTax > decimal.Zero)
             {
-                parameters.Add($"item_name_{cartTotal}", "Tax amount");
-                parameters.Add($"amount_{cartTotal}", roundedTax.ToString("0.00", CultureInfo.InvariantCulture));
-                parameters.Add($"quantity_{cartTotal}", "1");
+                parameters.Add($"item_name_{itemNumber}", "Tax amount");
+                parameters.Add($"amount_{itemNumber}", roundedTax.ToString("0.00", CultureInfo.InvariantCulture));
+                parameters.Add($"quantity_{itemNumber}", "1");
 
                 itemExcludingTax += postProcessPaymentRequest.Order.OrderTax;
                 roundedItemsTotal += roundedTax;
-                cartTotal++;
+                itemNumber++;
             }
 
             //order totals
@@ -293,27 +293,27 @@ namespace Nop.Plugin.Payments.LandeRel
         {
             var total = Math.Round(postProcessPaymentRequest.Order.OrderTotal,2);
             var id =  postProcessPaymentRequest.Order.Id;
-            var client = _RayanPayPaymentSettings.ClientID;
+            var clientId = _RayanPayPaymentSettings.ClientID;
             var UserName = _RayanPayPaymentSettings.UserName;
             var UserPassword = _RayanPayPaymentSettings.UserPassword;
 
             // This branch catches only empty strings. Install seeds all three values with "1", so
             // a fresh install goes on to contact the gateway. The error page receives resCode -1
             // and the order id.
-            if(client == "" || UserName == "" ||  UserPassword == "")
+            if(clientId == "" || UserName == "" ||  UserPassword == "")
             {
                 _httpContextAccessor.HttpContext.Response.Redirect(_webHelper.GetStoreLocation(false) + "Plugins/PaymentRayanPay/Error?resCode=-1&" + "Id=" + id);
                 return;
             }
 
-            var clientt = new RestClient(_RayanPayPaymentSettings.ApiUrl + "/api/v1/auth/token/generate");
-            clientt.Timeout = -1;
+            var tokenClient = new RestClient(_RayanPayPaymentSettings.ApiUrl + "/api/v1/auth/token/generate");
+            tokenClient.Timeout = -1;
             var request = new RestRequest(Method.POST);
             request.AddHeader("Content-Type", "application/json");
             // The members of the anonymous object become the JSON property names clientId,
             // userName and password. Renaming them changes what the token endpoint receives.
-            request.AddParameter("application/json", JsonConvert.SerializeObject(new { clientId = client, userName = UserName, password = UserPassword }), ParameterType.RequestBody);
-            IRestResponse response = clientt.Execute(request);
+            request.AddParameter("application/json", JsonConvert.SerializeObject(new { clientId = clientId, userName = UserName, password = UserPassword }), ParameterType.RequestBody);
+            IRestResponse response = tokenClient.Execute(request);
             if (!response.IsSuccessful)
             {
                 _httpContextAccessor.HttpContext.Response.Redirect(_webHelper.GetStoreLocation(false) + "Plugins/PaymentRayanPay/Error?resCode=-1&" + "Id=" + id);
@@ -322,12 +322,12 @@ namespace Nop.Plugin.Payments.LandeRel
 
             // The token response body is read as a single JSON string value. The same value is
             // stored and then sent as the bearer token for the payment start call.
-            string qwer = JsonConvert.DeserializeObject<string>(response.Content);
+            string token = JsonConvert.DeserializeObject<string>(response.Content);
 
             // These attributes are saved against the current customer, not the order. Saving the
             // same key again replaces the value. A second checkout by the same customer therefore
             // overwrites the token, payment id and redirect page of the first one.
-            _genericAttributeService.SaveAttribute(_workContext.CurrentCustomer, "RayanPayToken", qwer);
+            _genericAttributeService.SaveAttribute(_workContext.CurrentCustomer, "RayanPayToken", token);
 
             bool Toman = _RayanPayPaymentSettings.Toman;
 
@@ -346,23 +346,23 @@ namespace Nop.Plugin.Payments.LandeRel
             // The callback base is taken from the scheme and host of the current request, not from
             // the configured store location. It follows whatever host the shopper used to reach
             // checkout.
-            var schema = _httpContextAccessor.HttpContext.Request.Scheme + Uri.SchemeDelimiter + _httpContextAccessor.HttpContext.Request.Host.ToString();
+            var baseUrl = _httpContextAccessor.HttpContext.Request.Scheme + Uri.SchemeDelimiter + _httpContextAccessor.HttpContext.Request.Host.ToString();
 
             // The callback identifies the order only through the OrderId query value.
-            string address = schema + "/Plugins/PaymentRayanPay/CallBack?OrderId=" + id;
+            string address = baseUrl + "/Plugins/PaymentRayanPay/CallBack?OrderId=" + id;
 
-            var client1 = new RestClient(_RayanPayPaymentSettings.ApiUrl + "/api/v1/ipg/payment/start");
-            client1.Timeout = -1;
-            var request1 = new RestRequest(Method.POST);
-            request1.AddHeader("Authorization", "Bearer "+ qwer);
-            request1.AddHeader("Content-Type", "application/json");
+            var startClient = new RestClient(_RayanPayPaymentSettings.ApiUrl + "/api/v1/ipg/payment/start");
+            startClient.Timeout = -1;
+            var startRequest = new RestRequest(Method.POST);
+            startRequest.AddHeader("Authorization", "Bearer "+ token);
+            startRequest.AddHeader("Content-Type", "application/json");
             // The JSON body is built by string concatenation, not by serializing an object.
             // referenceId is the order id written as a bare number. amount uses the "0" format, so
             // it has no decimal point. gatewayId and gateSwitchingAllowed are fixed here, and
             // callbackUrl is placed inside quotes exactly as built.
-            request1.AddParameter("application/json", "{\r\n  \"referenceId\": "+ postProcessPaymentRequest.Order.Id.ToString() + ",\r\n  \"amount\": " + longtotal.ToString("0") + ",\r\n  \"gatewayId\": 100,\r\n  \"gateSwitchingAllowed\": false,\r\n  \"callbackUrl\": \"" + address + "\"\r\n}", ParameterType.RequestBody);
-            IRestResponse response1 = client1.Execute(request1);
-            if (!response1.IsSuccessful)
+            startRequest.AddParameter("application/json", "{\r\n  \"referenceId\": "+ postProcessPaymentRequest.Order.Id.ToString() + ",\r\n  \"amount\": " + longtotal.ToString("0") + ",\r\n  \"gatewayId\": 100,\r\n  \"gateSwitchingAllowed\": false,\r\n  \"callbackUrl\": \"" + address + "\"\r\n}", ParameterType.RequestBody);
+            IRestResponse startResponse = startClient.Execute(startRequest);
+            if (!startResponse.IsSuccessful)
             {
                 _httpContextAccessor.HttpContext.Response.Redirect(_webHelper.GetStoreLocation(false) + "Plugins/PaymentRayanPay/Error?resCode=-1&" + "Id=" + id);
                 return;
@@ -370,14 +370,14 @@ namespace Nop.Plugin.Payments.LandeRel
 
             // Only paymentId and bankRedirectHtml are used from the start response. Both are saved
             // before the shopper is redirected.
-            var result1 = JsonConvert.DeserializeObject<RequestPaymentModel>(response1.Content);
+            var startResult = JsonConvert.DeserializeObject<RequestPaymentModel>(startResponse.Content);
 
-            _genericAttributeService.SaveAttribute(_workContext.CurrentCustomer, "RayanPayPaymentId", result1.paymentId);
+            _genericAttributeService.SaveAttribute(_workContext.CurrentCustomer, "RayanPayPaymentId", startResult.paymentId);
 
             // The bank redirect HTML is encoded as UTF-8 and then Base64 before it is stored.
             // Anything that reads the "RayanPay" attribute must decode the Base64 and then the
             // UTF-8 to get the markup back.
-            byte[] data = System.Text.Encoding.UTF8.GetBytes(result1.bankRedirectHtml);
+            byte[] data = System.Text.Encoding.UTF8.GetBytes(startResult.bankRedirectHtml);
             string returnValue = System.Convert.ToBase64String(data);
 
             _genericAttributeService.SaveAttribute(_workContext.CurrentCustomer, "RayanPay", returnValue);
