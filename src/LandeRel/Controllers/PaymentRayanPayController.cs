@@ -201,39 +201,39 @@ namespace Nop.Plugin.Payments.LandeRel.Controllers
 
         public ActionResult Pay()
         {
-            GenericAttribute Tokenn = _genericAttributeService.GetAttributesForEntity(_workContext.CurrentCustomer.Id, "Customer")
+            GenericAttribute bankPageAttribute = _genericAttributeService.GetAttributesForEntity(_workContext.CurrentCustomer.Id, "Customer")
                                    .FirstOrDefault(ga => ga.Key == "RayanPay");
 
-            string Token = "";
-            if (Tokenn != null)
-                Token = Tokenn.Value;
+            string encodedBankPage = "";
+            if (bankPageAttribute != null)
+                encodedBankPage = bankPageAttribute.Value;
 
 
-            var base64EncodedBytes = System.Convert.FromBase64String(Token);
+            var base64EncodedBytes = System.Convert.FromBase64String(encodedBankPage);
 
 
            
             var PageContent = System.Text.Encoding.UTF8.GetString(base64EncodedBytes);
 
-            return View("~/Plugins/Payments.LandeRel/Views/Pay.cshtml", (Object)PageContent);
+            return View("~/Plugins/Payments.LandeRel/Views/Pay.cshtml", PageContent);
 
         }
 
         public IActionResult CallBack(int OrderId)
         {
 
-            GenericAttribute Tokenn = _genericAttributeService.GetAttributesForEntity(_workContext.CurrentCustomer.Id, "Customer")
+            GenericAttribute tokenAttribute = _genericAttributeService.GetAttributesForEntity(_workContext.CurrentCustomer.Id, "Customer")
                                    .FirstOrDefault(ga => ga.Key == "RayanPayToken");
 
             string Token = "";
-            if (Tokenn != null)
-                Token = Tokenn.Value;
+            if (tokenAttribute != null)
+                Token = tokenAttribute.Value;
 
-            GenericAttribute PaymentIdd = _genericAttributeService.GetAttributesForEntity(_workContext.CurrentCustomer.Id, "Customer")
+            GenericAttribute paymentIdAttribute = _genericAttributeService.GetAttributesForEntity(_workContext.CurrentCustomer.Id, "Customer")
                                    .FirstOrDefault(ga => ga.Key == "RayanPayPaymentId");
             string PaymentId = "";
-            if (PaymentIdd != null)
-                PaymentId = PaymentIdd.Value;
+            if (paymentIdAttribute != null)
+                PaymentId = paymentIdAttribute.Value;
 
             List<string> requestHeaders = new List<string>();
             List<string> requestFormItems = new List<string>();
