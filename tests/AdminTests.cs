@@ -43,14 +43,14 @@ namespace Tests
             await using var shop = await Shop.StartAsync(stores: "Main store,Second store");
             await shop.Client.GetAsync("/storescope/2");
 
-            await shop.ConfigureAsync(("ClientID", "second"), ("TerminalId_OverrideForStore", "true"));
+            await shop.ConfigureAsync(("ClientID", "second"), ("ClientID_OverrideForStore", "true"));
 
             var settingService = shop.Get<ISettingService>();
             Assert.Equal("second", settingService.LoadSetting<RayanPayPaymentSettings>(2).ClientID);
             Assert.Equal("1", settingService.LoadSetting<RayanPayPaymentSettings>(0).ClientID);
             Assert.False(settingService.SettingExists(new RayanPayPaymentSettings(), x => x.UserName, 2));
             var page = await shop.ReadPageAsync("/Admin/PaymentRayanPay/Configure");
-            Assert.Contains("checked=\"checked\" data-val=\"true\" data-val-required=\"The TerminalId_OverrideForStore field is required.\" id=\"TerminalId_OverrideForStore\"", page);
+            Assert.Contains("checked=\"checked\" data-val=\"true\" data-val-required=\"The ClientID_OverrideForStore field is required.\" id=\"ClientID_OverrideForStore\"", page);
         }
 
         [Fact]

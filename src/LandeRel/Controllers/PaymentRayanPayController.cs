@@ -115,7 +115,7 @@ namespace Nop.Plugin.Payments.LandeRel.Controllers
             };
             if (storeScope > 0)
             {
-                model.TerminalId_OverrideForStore = _settingService.SettingExists(RayanPayPaymentSettings, x => x.ClientID, storeScope);
+                model.ClientID_OverrideForStore = _settingService.SettingExists(RayanPayPaymentSettings, x => x.ClientID, storeScope);
                 model.UserName_OverrideForStore = _settingService.SettingExists(RayanPayPaymentSettings, x => x.UserName, storeScope);
                 model.UserPassword_OverrideForStore = _settingService.SettingExists(RayanPayPaymentSettings, x => x.UserPassword, storeScope);
                 model.SystemCode_OverrideForStore = _settingService.SettingExists(RayanPayPaymentSettings, x => x.SystemCode, storeScope);
@@ -161,7 +161,7 @@ namespace Nop.Plugin.Payments.LandeRel.Controllers
             RayanPayPaymentSettings.ReturnFromRayanPayWithoutPaymentRedirectsToOrderDetailsPage = model.ReturnFromRayanPayWithoutPaymentRedirectsToOrderDetailsPage;
 
             _settingService.SaveSettingOverridablePerStore(RayanPayPaymentSettings,
-                x => x.ClientID, model.TerminalId_OverrideForStore, storeScope,
+                x => x.ClientID, model.ClientID_OverrideForStore, storeScope,
                 false);
             _settingService.SaveSettingOverridablePerStore(RayanPayPaymentSettings,
                 x => x.UserName, model.UserName_OverrideForStore, storeScope,

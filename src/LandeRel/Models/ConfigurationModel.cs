@@ -10,7 +10,7 @@ namespace Nop.Plugin.Payments.LandeRel.Models
         public bool OrderId_OverrideForStore { get; set; }
         [NopResourceDisplayName("Plugins.Payments.RayanPay.Fields.ClientID")]
         public string ClientID { get; set; }
-        public bool TerminalId_OverrideForStore { get; set; }
+        public bool ClientID_OverrideForStore { get; set; }
         [NopResourceDisplayName("Plugins.Payments.RayanPay.Fields.UserName")]
         public string UserName { get; set; }
         public bool UserName_OverrideForStore { get; set; }
