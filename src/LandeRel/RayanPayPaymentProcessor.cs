@@ -307,7 +307,7 @@ namespace Nop.Plugin.Payments.LandeRel
             }
 
             var tokenClient = new RestClient(_RayanPayPaymentSettings.ApiUrl + "/api/v1/auth/token/generate");
-            tokenClient.Timeout = -1;
+            tokenClient.Timeout = System.Threading.Timeout.Infinite;
             var request = new RestRequest(Method.POST);
             request.AddHeader("Content-Type", "application/json");
             // The members of the anonymous object become the JSON property names clientId,
@@ -352,7 +352,7 @@ namespace Nop.Plugin.Payments.LandeRel
             string address = baseUrl + "/Plugins/PaymentRayanPay/CallBack?OrderId=" + id;
 
             var startClient = new RestClient(_RayanPayPaymentSettings.ApiUrl + "/api/v1/ipg/payment/start");
-            startClient.Timeout = -1;
+            startClient.Timeout = System.Threading.Timeout.Infinite;
             var startRequest = new RestRequest(Method.POST);
             startRequest.AddHeader("Authorization", "Bearer "+ token);
             startRequest.AddHeader("Content-Type", "application/json");

@@ -262,7 +262,7 @@ namespace Nop.Plugin.Payments.LandeRel.Controllers
 
 
             var client = new RestClient(_RayanPayPaymentSettings.ApiUrl + "/api/v1/ipg/payment/response/parse");
-            client.Timeout = -1;
+            client.Timeout = System.Threading.Timeout.Infinite;
             var request = new RestRequest(Method.POST);
             request.AddHeader("Authorization", "Bearer " + Token);
             request.AddParameter("application/json", "{\r\n    \"referenceId\": " + OrderId + ",\r\n    \"header\": " + JsonConvert.ToString(header) + ",\r\n    \"content\": " + JsonConvert.ToString(requestContent) + "\r\n}\r\n", ParameterType.RequestBody);
