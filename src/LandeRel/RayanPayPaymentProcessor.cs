@@ -329,8 +329,6 @@ namespace Nop.Plugin.Payments.LandeRel
             // overwrites the token, payment id and redirect page of the first one.
             _genericAttributeService.SaveAttribute(_workContext.CurrentCustomer, "RayanPayToken", token);
 
-            bool Toman = _RayanPayPaymentSettings.Toman;
-
             // Convert.ToInt64 rounds a decimal to the nearest whole number, and exact halves go to
             // the even neighbour. So 1234.50 becomes 1234 and 1235.50 becomes 1236. The
             // two-decimal rounding before it only trims the value. The amount sent to the gateway
@@ -340,7 +338,7 @@ namespace Nop.Plugin.Payments.LandeRel
             // With the Toman setting on, the whole-number total is multiplied by ten. An order of
             // 150000 is sent as 1500000. With it off, the total is sent unchanged. Install turns
             // this setting on by default.
-            if (Toman == true)
+            if (_RayanPayPaymentSettings.Toman)
                 longtotal = longtotal * 10;
 
             // The callback base is taken from the scheme and host of the current request, not from
@@ -378,9 +376,9 @@ namespace Nop.Plugin.Payments.LandeRel
             // Anything that reads the "RayanPay" attribute must decode the Base64 and then the
             // UTF-8 to get the markup back.
             byte[] data = System.Text.Encoding.UTF8.GetBytes(startResult.bankRedirectHtml);
-            string returnValue = System.Convert.ToBase64String(data);
+            string encodedBankPage = System.Convert.ToBase64String(data);
 
-            _genericAttributeService.SaveAttribute(_workContext.CurrentCustomer, "RayanPay", returnValue);
+            _genericAttributeService.SaveAttribute(_workContext.CurrentCustomer, "RayanPay", encodedBankPage);
 
             // The shopper always lands on the plugin's Pay page. The gateway page itself is never
             // the redirect target here.
@@ -436,8 +434,7 @@ namespace Nop.Plugin.Payments.LandeRel
         {
             // Capture, refund and void all return an error result and never throw. This agrees
             // with the Support flags below being false.
-            var result = new CapturePaymentResult { Errors = new[] { "Capture method not supported" } };
-            return result;
+            return new CapturePaymentResult { Errors = new[] { "Capture method not supported" } };
         }
 
         /// <summary>
@@ -447,8 +444,7 @@ namespace Nop.Plugin.Payments.LandeRel
         /// <returns>Result</returns>
         public RefundPaymentResult Refund(RefundPaymentRequest refundPaymentRequest)
         {
-            var result = new RefundPaymentResult { Errors = new[] { "Refund method not supported" } };
-            return result;
+            return new RefundPaymentResult { Errors = new[] { "Refund method not supported" } };
         }
 
         /// <summary>
@@ -458,8 +454,7 @@ namespace Nop.Plugin.Payments.LandeRel
         /// <returns>Result</returns>
         public VoidPaymentResult Void(VoidPaymentRequest voidPaymentRequest)
         {
-            var result = new VoidPaymentResult { Errors = new[] { "Void method not supported" } };
-            return result;
+            return new VoidPaymentResult { Errors = new[] { "Void method not supported" } };
         }
 
         /// <summary>
@@ -469,8 +464,7 @@ namespace Nop.Plugin.Payments.LandeRel
         /// <returns>Process payment result</returns>
         public ProcessPaymentResult ProcessRecurringPayment(ProcessPaymentRequest processPaymentRequest)
         {
-            var result = new ProcessPaymentResult { Errors = new[] { "Recurring payment not supported" } };
-            return result;
+            return new ProcessPaymentResult { Errors = new[] { "Recurring payment not supported" } };
         }
 
         /// <summary>
@@ -480,8 +474,7 @@ namespace Nop.Plugin.Payments.LandeRel
         /// <returns>Result</returns>
         public CancelRecurringPaymentResult CancelRecurringPayment(CancelRecurringPaymentRequest cancelPaymentRequest)
         {
-            var result = new CancelRecurringPaymentResult { Errors = new[] { "Recurring payment not supported" } };
-            return result;
+            return new CancelRecurringPaymentResult { Errors = new[] { "Recurring payment not supported" } };
         }
 
 
